@@ -169,14 +169,20 @@ public class GameTests
         Host.Command("move -1 0");
         Engine.Frame();
         Assert.Equal(-0.04f, one.position.x, 3);
-        bool wrapped = false;
-        for (int i = 0; i < 60; i++)
+        bool Wraps(float from)
         {
-            float before = one.position.x;
-            Engine.Frame();
-            wrapped |= before < -8.5f && one.position.x > 8.5f;
+            for (int i = 0; i < 120; i++)
+            {
+                float before = one.position.x;
+                Engine.Frame();
+                if (before * from > 8.5f && one.position.x * from < -8.5f)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
-        Assert.True(wrapped);
+        Assert.True(Wraps(-1));
 
         float x = one.position.x;
         Host.Command("dash");
@@ -203,6 +209,9 @@ public class GameTests
         Host.Command("attack");
         Engine.Frame();
         Assert.True(blade.activeSelf);
+
+        Host.Command("move 1 0");
+        Assert.True(Wraps(1));
     }
 
     [Fact]
