@@ -11,7 +11,7 @@ namespace UnityEngine
     public static class Engine
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
-        internal static readonly List<(MonoBehaviour target, string method, float due, float rate)> invokes = new List<(MonoBehaviour, string, float, float)>();
+        internal static readonly List<(MonoBehaviour target, string method, float due)> invokes = new List<(MonoBehaviour, string, float)>();
         internal static readonly List<(Object target, float due)> destroys = new List<(Object, float)>();
 
         public static void Frame()
@@ -26,11 +26,6 @@ namespace UnityEngine
                 if (!i.target)
                 {
                     continue;
-                }
-                // A rate of 0 calls once.
-                if (i.rate > 0)
-                {
-                    invokes.Add((i.target, i.method, i.due + i.rate, i.rate));
                 }
                 i.target.Receive(i.method);
             }

@@ -131,7 +131,7 @@ namespace UnityEngine
     {
         internal bool started;
 
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.invokes.Add((this, methodName, Time.time + time, repeatRate));
+        public void Invoke(string methodName, float time) => Engine.invokes.Add((this, methodName, Time.time + time));
 
         internal void Receive(string methodName, object value = null)
         {
