@@ -33,6 +33,7 @@ public class Pong : MonoBehaviour
     protected bool spawning = true;
 
     private float timer; // responsible for processing goalies
+    private float age; // time since spawn, which paddle contact doesn't reset
 
     protected virtual void Start()
     {
@@ -51,15 +52,15 @@ public class Pong : MonoBehaviour
         // Velocity keeps direction but its length is rebuilt each frame: e.g. speed 4,
         // clip-boosted, boostTimer 0.5 gives 4*1.5*2 = 12, clamped to 10.
         rb.velocity = rb.velocity.normalized * Mathf.Clamp(speed * (ClipBoosted ? 1.5f : 1) * (1 + boostTimer * 2), minSpeed, maxSpeed); // recalc velocity
-        // timer is reset to zero by every Clip, so it measures time since the last paddle contact
-        // as well as spawn age.
+        // timer is reset to zero by every Clip, so it measures time since the last paddle contact.
         timer += Time.deltaTime;
+        age += Time.deltaTime;
 
         if (spawning)
         {
             // expoldes out from nothing
-            transform.localScale = Vector3.one * Mathf.Clamp((timer / 1.5f) - 0.333f, 0, 1);
-            if (timer >= 2f)
+            transform.localScale = Vector3.one * Mathf.Clamp((age / 1.5f) - 0.333f, 0, 1);
+            if (age >= 2f)
             {
                 // Zero velocity means no one hit it during spawn, so a random launch is picked.
                 if (rb.velocity == Vector2.zero)
@@ -72,8 +73,8 @@ public class Pong : MonoBehaviour
                 }
                 // Velocity ramps from 1% to full over the second after spawn; the clamp in the
                 // next frame's recalc keeps at least minSpeed.
-                rb.velocity *= Mathf.Clamp(timer - 2, 0.01f, 1); // spawn slow
-                if (timer >= 3)
+                rb.velocity *= Mathf.Clamp(age - 2, 0.01f, 1); // spawn slow
+                if (age >= 3)
                 {
                     spawning = false;
                 }
