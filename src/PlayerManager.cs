@@ -36,19 +36,19 @@ public class PlayerManager : MonoBehaviour
                 paddle.SetBot(false);
                 // Each of the first three joins spawns another paddle after 1s, so a single join
                 // chains up to four.
-                Invoke("baz", 1); // fill the next spot
+                Invoke("JoinBot", 1); // fill the next spot
                 break;
             case 2:
                 transform.position = new Vector3(0, 9.5f, 0);
                 transform.rotation = Quaternion.Euler(0, 0, -90);
                 paddle.SetColor(blue);
-                Invoke("baz", 1); // fill the next spot
+                Invoke("JoinBot", 1); // fill the next spot
                 break;
             case 3:
                 transform.position = new Vector3(-9.5f, 0, 0);
                 transform.rotation = Quaternion.Euler(0, 0, 0);
                 paddle.SetColor(green);
-                Invoke("baz", 1); // fill the next spot
+                Invoke("JoinBot", 1); // fill the next spot
                 break;
             case 4:
                 transform.position = new Vector3(9.5f, 0, 0);
@@ -62,7 +62,7 @@ public class PlayerManager : MonoBehaviour
         GetComponent<AudioSource>().Play();
     }
 
-    private void baz()
+    private void JoinBot()
     {
         // Bot paddles go through the same join path; only the first join is set as human here.
         PlayerInput newPlayer = Instantiate(paddlePrefab).AddComponent<PlayerInput>();
