@@ -323,25 +323,25 @@ public class Paddle : MonoBehaviour
     // collision code dump
     private void OnTriggerStay2D(Collider2D col)
     {
-        Rigidbody2D neutronRb = col.GetComponent<Rigidbody2D>();
-        if (neutronRb == null)
+        Rigidbody2D ballRb = col.GetComponent<Rigidbody2D>();
+        if (ballRb == null)
         {
             return;
         }
         // further, check for boost clipping
-        Pong neutron = neutronRb.gameObject.GetComponent<Pong>();
+        Pong ball = ballRb.gameObject.GetComponent<Pong>();
         // Faster than maxSpeed is only reachable by dashing, so this is a dash hit.
         if (Mathf.Abs(speed) > maxSpeed)
         {
-            neutron.Boost();
+            ball.Boost();
         }
         // The bounce direction is set only on first contact; staying in contact keeps it.
-        if (!neutron.Clipped) // add normal velocity if not already clipped (continuously clipping should be regular)
+        if (!ball.Clipped) // add normal velocity if not already clipped (continuously clipping should be regular)
         {
             Vector2 center = anchor.position;
             // The ball leaves radially from the anchor; Pong.Update restores its magnitude.
-            neutronRb.velocity = neutronRb.position - center; // neutron direction is based off paddle center now
-            neutron.GetComponent<SpriteRenderer>().material = sprite.GetComponent<SpriteRenderer>().material;
+            ballRb.velocity = ballRb.position - center; // ball direction is based off paddle center now
+            ball.GetComponent<SpriteRenderer>().material = sprite.GetComponent<SpriteRenderer>().material;
             emitter.pitch = Random.Range(0.8f, 1.2f);
             emitter.PlayOneShot(clipSound, Random.Range(0.9f, 1.1f)); // normal boop
             // Int Random.Range(1, 3) gives 1 or 2, hence 50/50.
@@ -350,7 +350,7 @@ public class Paddle : MonoBehaviour
                 Attack();
             }
         }
-        if (neutron.Clip(player))
+        if (ball.Clip(player))
         {
             emitter.pitch = Random.Range(0.8f, 1.2f);
             emitter.PlayOneShot(boostSound, Random.Range(0.9f, 1.1f)); // true boost
