@@ -38,8 +38,7 @@ public class CameraManager : MonoBehaviour
             // Curve value is scaled by 5000 on top of a 10.5 base size, which fits the 11 unit
             // field bound.
             GetComponent<Camera>().orthographicSize = zoomAnim.Evaluate(intro / introDur) * 5000 + 10.5f;
-            Quaternion rot = Quaternion.Euler(0, 0, twistAnim.Evaluate(intro / introDur) * 90);
-            transform.rotation = rot;
+            transform.rotation = Quaternion.Euler(0, 0, twistAnim.Evaluate(intro / introDur) * 90);
             return;
         }
         else if (str == 0) // there is 0 camera shake currently, no point in overriding position
@@ -54,8 +53,7 @@ public class CameraManager : MonoBehaviour
         shakePos.x = Random.Range(-currentMag, currentMag);
         shakePos.y = Random.Range(-currentMag, currentMag);
         transform.position = shakePos;
-        Quaternion shakeRot = Quaternion.Euler(0, 0, Random.Range(-currentMag, currentMag) * 5);
-        transform.rotation = shakeRot;
+        transform.rotation = Quaternion.Euler(0, 0, Random.Range(-currentMag, currentMag) * 5);
 
         // Once magnitude hits zero the shake stops and the camera stays at its last offset, which
         // is zero.

@@ -250,8 +250,7 @@ public class Paddle : MonoBehaviour
             speed = move;
         }
 
-        Vector2 newPos = rb.position + speed * GetVec() * Time.fixedDeltaTime;
-        rb.MovePosition(newPos);
+        rb.MovePosition(rb.position + speed * GetVec() * Time.fixedDeltaTime);
 
         float mulFix = (player == Player.Two || player == Player.Three) ? 1 : -1; // inverse angles for second and third player
         // Tilt is 8 degrees at max speed, more during a dash.

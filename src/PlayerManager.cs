@@ -65,7 +65,6 @@ public class PlayerManager : MonoBehaviour
     private void JoinBot()
     {
         // Bot paddles go through the same join path; only the first join is set as human here.
-        PlayerInput newPlayer = Instantiate(paddlePrefab).AddComponent<PlayerInput>();
-        OnPlayerJoined(newPlayer);
+        OnPlayerJoined(Instantiate(paddlePrefab).AddComponent<PlayerInput>());
     }
 }

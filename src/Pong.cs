@@ -110,7 +110,7 @@ public class Pong : MonoBehaviour
             // No points when a ball leaves through the goal of the player who last hit it.
             if (GetPlayerGoal() != lastHit)
             {
-                CanvasManager.AddScore(lastHit, (int)points);
+                CanvasManager.AddScore(lastHit, points);
             }
 
             PongManager.balls.Remove(gameObject);
