@@ -51,7 +51,7 @@ public class Pong : MonoBehaviour
     {
         // Velocity keeps direction but its length is rebuilt each frame: e.g. speed 4,
         // clip-boosted, boostTimer 0.5 gives 4*1.5*2 = 12, clamped to 10.
-        rb.velocity = rb.velocity.normalized * Mathf.Clamp(speed * (ClipBoosted ? 1.5f : 1) * (1 + boostTimer * 2), minSpeed, maxSpeed); // recalc velocity
+        rb.velocity = rb.velocity.normalized * Mathf.Clamp(speed * (ClipBoosted ? 1.5f : 1) * (1 + boostTimer * boostMult), minSpeed, maxSpeed); // recalc velocity
         // timer is reset to zero by every Clip, so it measures time since the last paddle contact.
         timer += Time.deltaTime;
         age += Time.deltaTime;

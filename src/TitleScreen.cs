@@ -45,8 +45,8 @@ public class TitleScreen : MonoBehaviour
 		}
 
 		// After the five-second slide, the zoom runs for two seconds, then the game scene loads.
-		if (timer > 5) {
-			cam.orthographicSize = 10.5f * zoomAnim.Evaluate((timer - 5) / 2);
+		if (timer > duration) {
+			cam.orthographicSize = 10.5f * zoomAnim.Evaluate((timer - duration) / 2);
 			if (timer > 7) SceneManager.LoadScene("Game");
 		}
 	}
